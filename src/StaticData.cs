@@ -1,0 +1,9 @@
+/*
+ * Declares StaticData as an empty class with no members.
+ */
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+public class StaticData
+{
+}
