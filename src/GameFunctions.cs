@@ -1,5 +1,4 @@
 using DG.Tweening;
-using DialogueEditor;
 using JetBrains.Annotations;
 using System;
 using System.Linq;

@@ -10,7 +10,6 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEditor;
 using UnityEngine;
-using VNFramework.Globals;
 
 [CreateAssetMenu(fileName = "PartialSpriteScrObj", menuName = "Scriptable Objects/PartialSpriteScrObj")]
 public class PartialSpriteScrObj : ScriptableObject

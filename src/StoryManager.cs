@@ -25,6 +25,7 @@ public class StoryManager: MonoBehaviour
 	LoadingOverlay_Info li=new LoadingOverlay_Info();
 
 	private bool BlockInput = false;
+	private int jumpCount = 0; // counts jumps, so a tap that jumped doesn't advance a second time
 	public List<string> GetCurrentScriptLinesCache => CurrentScriptLinesCache;
 
 	public void Reload()
@@ -61,6 +62,7 @@ public class StoryManager: MonoBehaviour
 		}
 		else
 		{
+			jumpCount++;
 			gameState.CurrentLine = DestIndex;
 			OnTap();
 		}
@@ -77,7 +79,8 @@ public class StoryManager: MonoBehaviour
 
 		
 		if (BlockInput) return;
-		if (RunCurrentLine())
+		int jumps = jumpCount;
+		if (RunCurrentLine() && jumps == jumpCount)
 		{
 			// Advance again after executing requested instructions
 			gameState.CurrentLine++;

@@ -4,7 +4,6 @@
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using Languages;
 public class obsolete_StoryManager : MonoBehaviour
 {
     // Start is called once before the first execution of Update after the MonoBehaviour is created

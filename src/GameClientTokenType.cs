@@ -1,0 +1,6 @@
+/*
+ * The kind of client token that APIMan's request body names.
+ */
+public enum GameClientTokenType
+{
+}

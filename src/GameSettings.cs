@@ -1,0 +1,6 @@
+/*
+ * The player's settings; none are read yet.
+ */
+public class GameSettings
+{
+}

@@ -1,0 +1,8 @@
+/*
+ * The button that closed a message box.
+ */
+public enum MessageBoxResult
+{
+    OK,
+    Cancel
+}
