@@ -36,7 +36,7 @@ namespace UnityEngine.AddressableAssets
         public enum MergeMode { None, UseFirst, Union, Intersection }
 
         static readonly Dictionary<string, string> folders = new();
-        static readonly List<IOperation> ops = new();
+        internal static readonly List<IOperation> ops = new();
         const int Chunk = 64 * 1024;
 
         // Host hook: the label's content is the folder's files (null removes the label).

@@ -48,7 +48,7 @@ namespace DG.Tweening
 
     public static class DOTween
     {
-        static readonly List<Tween> tweens = new();
+        internal static readonly List<Tween> tweens = new();
 
         static void Tick()
         {

@@ -93,6 +93,8 @@ namespace UnityEngine
             context.queue.Clear();
             Input.Clear();
             LateTick = null;
+            DG.Tweening.DOTween.tweens.Clear();
+            AddressableAssets.Addressables.ops.Clear();
             CurrentScene = null;
             UnityEditor.AssetDatabase.assets.Clear();
         }
