@@ -62,13 +62,13 @@ public class TextArchitect
     private IEnumerator Building()
     {
         int shown = buildMethod == BuildMethod.typewriter ? 0 : targetText.Length;
+        tmpro.text = preText + targetText.Substring(0, shown);
         while (shown < targetText.Length)
         {
+            yield return null;
             shown = Math.Min(targetText.Length, shown + charactersPerFrame * (hurryUp ? 5 : 1));
             tmpro.text = preText + targetText.Substring(0, shown);
-            yield return null;
         }
-        tmpro.text = preText + targetText;
         building = false;
     }
 }

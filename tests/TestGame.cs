@@ -2,6 +2,7 @@
 // the player does, runs frames and collects the log.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using UnityEngine;
 using Xunit;
@@ -24,6 +25,7 @@ public abstract class TestGame : IDisposable
 
     protected TestGame()
     {
+        CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
         Application.persistentDataPath = PersistentPath;
         if (Directory.Exists(PersistentPath)) Directory.Delete(PersistentPath, true);
         Directory.CreateDirectory(PersistentPath);
