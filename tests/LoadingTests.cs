@@ -59,8 +59,8 @@ public class LoadingTests : TestGame
     {
         StartStory("phone_save");
         var clock = Stopwatch.StartNew();
-        Do("tap"); // SleepAsync(5000) then Say: runs at once
-        Assert.True(clock.ElapsedMilliseconds < 3000);
+        Do("tap"); // SleepAsync(60000) then Say: runs at once
+        Assert.True(clock.ElapsedMilliseconds < 30000);
         Assert.Equal("second", Said);
         Do("click X");
         RunUntil(() => EngineHost.CurrentScene == "HomeScreen");

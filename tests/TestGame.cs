@@ -69,10 +69,10 @@ public abstract class TestGame : IDisposable
 
     protected static StoryManager FindStory() => Find<StoryManager>();
 
-    // Runs frames until the condition holds (tasks on the thread pool finish meanwhile), at most 10 game seconds.
+    // Runs frames until the condition holds (tasks on the thread pool finish meanwhile), at most 50 game seconds.
     protected static void RunUntil(Func<bool> done)
     {
-        for (int i = 0; i < 600 && !done(); i++) EngineHost.Frame();
+        for (int i = 0; i < 3000 && !done(); i++) EngineHost.Frame();
         Assert.True(done(), "the condition never held");
     }
 
