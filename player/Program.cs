@@ -43,5 +43,12 @@ static class Program
             EngineHost.RunFor(1);
             Console.Write(Screen.Render());
         }
+        // Work under way at the end (X's save, a story loading) finishes first: play on while the
+        // loading overlay shows in the same scene, at most 10 seconds.
+        if (Scenes.LoadingOverlay == null || !Scenes.LoadingOverlay.activeInHierarchy) return;
+        var scene = EngineHost.CurrentScene;
+        var until = DateTime.UtcNow.AddSeconds(10);
+        while (EngineHost.CurrentScene == scene && Scenes.LoadingOverlay.activeInHierarchy && DateTime.UtcNow < until) EngineHost.Frame();
+        Console.Write(Screen.Render());
     }
 }

@@ -13,6 +13,8 @@ using UnityEngine.UI;
 public static class Scenes
 {
     static string assets;
+    // The Game scene's loading overlay: while it shows, the game is loading or saving.
+    public static GameObject LoadingOverlay;
 
     public static void Register(string assetsDir)
     {
@@ -222,7 +224,7 @@ public static class Scenes
         Set(dh, "closeBtn", Btn("Close", hist, "Close"));
         Set(os, "dhman", dh);
 
-        var lo = Go("LoadingOverlay", overlay);
+        var lo = LoadingOverlay = Go("LoadingOverlay", overlay);
         var lom = lo.AddComponent<LoadingOverlayManager>();
         Set(lom, "LoadingScreenRoot", lo);
         Set(lom, "LoadingScreenRootCanvasGroup", lo.AddComponent<CanvasGroup>());
