@@ -2,8 +2,8 @@
  * Places character portraits on screen, each built from a named partial sprite in a chosen state,
  * and fades them in and out. CharacterPool maps each name to its one live portrait. A name is
  * removed from the pool as soon as its fade-out starts, so a new fade-in for the same name can
- * begin at once. Replacing a character already shown cross-fades: the old portrait stays until the
- * new one is fully opaque.
+ * begin at once. Replacing a character already shown at the same place cross-fades: the old
+ * portrait stays until the new one is fully opaque; elsewhere the old one fades out meanwhile.
  */
 using System.Collections.Generic;
 using System.Linq;
@@ -108,14 +108,14 @@ public class CharacterSystem : MonoBehaviour
             // The old portrait leaves the pool now, so the Add below never meets a duplicate key.
             oldChar = CharacterPool[CharacterName];
             CharacterPool.Remove(CharacterName);
-            var newRect = tempChar.GetComponent<RectTransform>();
-            if (newRect.anchoredPosition.x != x || newRect.anchoredPosition.y != y)
+            var oldRect = oldChar.GetComponent<RectTransform>();
+            if (oldRect.anchoredPosition.x != x || oldRect.anchoredPosition.y != y)
             {
                 CanvasGroup canvGr2 = oldChar.GetComponent<CanvasGroup>();
                 oldChar = null;
                 canvGr2.DOFade(0, fadeDuration).onComplete = delegate
                 {
-                    GameObject.Destroy(oldChar);
+                    GameObject.Destroy(canvGr2.gameObject);
                 };
             }
 

@@ -78,8 +78,10 @@ public class ChoiceArchitect
 
     IEnumerator FadeInCoroutine()
     {
-        foreach (GameObject item in ChoiceItems)
+        // By index: a click clears the list, which ends the loop.
+        for (int i = 0; i < ChoiceItems.Count; i++)
         {
+            GameObject item = ChoiceItems[i];
             CanvasGroup canvGr = item.GetComponent<CanvasGroup>();
             canvGr.DOFade(1, 0.5f);
             yield return null;

@@ -263,7 +263,7 @@ public class GameFunctions
     public void SetCharacterUIIndexToBottom(string CharName)
     {
         bool found = cs.CharacterPool.TryGetValue(CharName, out var go);
-        if (!found) Debug.LogError("Character " + CharName + " Does not exist/was not successfully instantiated.");
+        if (!found) { Debug.LogError("Character " + CharName + " Does not exist/was not successfully instantiated."); return; }
 
         RectTransform curChar = go.GetComponent<RectTransform>();
         curChar.transform.SetAsFirstSibling();
@@ -279,7 +279,7 @@ public class GameFunctions
     public void SetCharacterUIIndexToTop(string CharName)
     {
         bool found = cs.CharacterPool.TryGetValue(CharName, out var go);
-        if (!found) Debug.LogError("Character " + CharName + " Does not exist/was not successfully instantiated.");
+        if (!found) { Debug.LogError("Character " + CharName + " Does not exist/was not successfully instantiated."); return; }
 
         RectTransform curChar = go.GetComponent<RectTransform>();
         curChar.transform.SetAsLastSibling();
@@ -295,7 +295,7 @@ public class GameFunctions
     public void SetCharacterUIIndex(string CharName, int index)
     {
         bool found = cs.CharacterPool.TryGetValue(CharName, out var go);
-        if (!found) Debug.LogError("Character " + CharName + " Does not exist/was not successfully instantiated.");
+        if (!found) { Debug.LogError("Character " + CharName + " Does not exist/was not successfully instantiated."); return; }
 
         RectTransform curChar = go.GetComponent<RectTransform>();
         curChar.transform.SetSiblingIndex(index);
@@ -337,7 +337,7 @@ public class GameFunctions
     public void SetCharacterSize(string CharName, float x, float y)
     {
         bool found = cs.CharacterPool.TryGetValue(CharName, out var go);
-        if (!found) Debug.LogError("Character " + CharName + " Does not exist/was not successfully instantiated.");
+        if (!found) { Debug.LogError("Character " + CharName + " Does not exist/was not successfully instantiated."); return; }
 
         RectTransform curChar = go.GetComponent<RectTransform>();
         curChar.sizeDelta = new Vector2(x, y);
@@ -354,7 +354,7 @@ public class GameFunctions
     public void SetCharacterScale(string CharName, float x, float y)
     {
         bool found = cs.CharacterPool.TryGetValue(CharName, out var go);
-        if (!found) Debug.LogError("Character " + CharName + " Does not exist/was not successfully instantiated.");
+        if (!found) { Debug.LogError("Character " + CharName + " Does not exist/was not successfully instantiated."); return; }
 
         RectTransform curChar = go.GetComponent<RectTransform>();
         curChar.DOScale(new Vector3(x, y), .5f);
@@ -373,7 +373,7 @@ public class GameFunctions
     public void MoveCharacterToPos(string CharName, float x, float y, float duration = .5f)
     {
         bool found = cs.CharacterPool.TryGetValue(CharName, out var go);
-        if (!found) Debug.LogError("Character " + CharName + " Does not exist/was not successfully instantiated.");
+        if (!found) { Debug.LogError("Character " + CharName + " Does not exist/was not successfully instantiated."); return; }
 
         RectTransform curChar = go.GetComponent<RectTransform>();
         curChar.DOLocalMove(new Vector3(x, y), duration);

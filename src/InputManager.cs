@@ -12,6 +12,7 @@ internal class InputManager : MonoBehaviour
     [SerializeField] private Button XButton, AutoButton, HistoryButton, SkipButton;
 
     private bool AutoSkip = false;
+    private IEnumerator autoRoutine; // the running AutoCoroutine, so that it can be stopped
     [field: SerializeField] public bool BlockNext { get; set; } = false;
     [SerializeField] private AssetReference HomeScreenScene;
     private System.Threading.SynchronizationContext unityContext;
@@ -40,6 +41,7 @@ internal class InputManager : MonoBehaviour
             catch (Exception ex)
             {
                 Debug.LogException(ex);
+                unityContext.Post(_ => OverlaySystem.instance.HideLoadingOverlay(), null); // the player can go on
             }
         });
     }
@@ -53,12 +55,12 @@ internal class InputManager : MonoBehaviour
         if(AutoSkip)
         {
             AutoSkip = false;
-            StopCoroutine(AutoCoroutine());
+            StopCoroutine(autoRoutine);
         }
         else
         {
             AutoSkip = true;
-            StartCoroutine(AutoCoroutine());
+            StartCoroutine(autoRoutine = AutoCoroutine());
         }
     }
     public void HistoryButtonClicked()
@@ -143,6 +145,7 @@ internal class InputManager : MonoBehaviour
         if(AutoSkip)
         {
             AutoSkip = false;
+            StopCoroutine(autoRoutine);
         }
         if(!BlockNext) storyManager.OnTap();
     }

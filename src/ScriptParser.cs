@@ -6,6 +6,7 @@
  * ones.
  */
 using System.Collections.Generic;
+using System.Globalization;
 using System.Text;
 using System.Text.RegularExpressions;
 using UnityEngine;
@@ -14,10 +15,11 @@ public class ScriptParser
 {
     private readonly CommandInvoker _invoker;
     /// <summary>
-    /// Group 1 is the word just before the first '('. Group 2 is non-greedy, so the arguments end
-    /// at the first ')' after it; any text before the name or after that ')' is ignored.
+    /// Group 1 is the word just before the first '('. Group 2 is greedy, so the arguments end
+    /// at the last ')' of the line and a ')' in quoted text stays in them; any text before the
+    /// name or after that ')' is ignored.
     /// </summary>
-    private readonly Regex _cmdRegex = new Regex(@"(\w+)\((.*?)\)");
+    private readonly Regex _cmdRegex = new Regex(@"(\w+)\((.*)\)");
 
     public ScriptParser(CommandInvoker invoker) => _invoker = invoker;
 
@@ -35,16 +37,18 @@ public class ScriptParser
 
         // split by comma, respecting optional spaces
         var argsList = new List<object>();
-        // The checks run in order, using the current culture: "3" becomes int 3, "3.5" becomes a
+        // The checks run in order, numbers in the invariant culture: "3" becomes int 3, "3.5" becomes a
         // float, and "true" becomes a bool. A quoted "5" fails all three checks and stays the
-        // string 5 once its outer quotes are trimmed.
+        // string 5 once its outer quotes are trimmed; then escaped quotes and \n sequences become a
+        // real quote and a newline.
         foreach (var raw in SplitArgs(argString))
         {
             // automatic conversion
-            if (int.TryParse(raw, out int i)) argsList.Add(i);
-            else if (float.TryParse(raw, out float f)) argsList.Add(f);
+            if (int.TryParse(raw, NumberStyles.Integer, CultureInfo.InvariantCulture, out int i)) argsList.Add(i);
+            else if (float.TryParse(raw, NumberStyles.Float, CultureInfo.InvariantCulture, out float f)) argsList.Add(f);
             else if (bool.TryParse(raw, out bool b)) argsList.Add(b);
-            else argsList.Add(raw.Trim('"'));
+            else argsList.Add((raw.Length > 1 && raw[0] == '"' && raw[^1] == '"' ? raw[1..^1] : raw)
+                .Replace("\\\"", "\"").Replace("\\n", "\n"));
         }
 
         _invoker.Invoke(cmdName, argsList.ToArray());
@@ -98,9 +102,7 @@ public class ScriptParser
             }
         }
 
-        // The last segment has escaped quotes and \n sequences replaced with a real quote and a
-        // newline before it is trimmed.
         if (current.Length > 0)
-            yield return current.ToString().Replace("\\\"","\"").Replace("\\n","\n").Trim();
+            yield return current.ToString().Trim();
     }
 }

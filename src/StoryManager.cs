@@ -95,6 +95,7 @@ public class StoryManager: MonoBehaviour
 	private bool RunCurrentLine()
 	{
 		Debug.Log("CurrentLine: " + GameManager.instance.State.CurrentLine);
+		if (gameState.CurrentLine >= CurrentScriptLinesCache.Count) return false; // the script has ended
 		string line = CurrentScriptLinesCache[gameState.CurrentLine];
 		Debug.Log($"Running{gameState.CurrentLine}: {line}");
 		if (line.EndsWith(':'))
@@ -197,7 +198,7 @@ public class StoryManager: MonoBehaviour
 		}
 
 		// Reset line if out of bounds
-		if ((gameState.CurrentLine < 0))
+		if ((gameState.CurrentLine < 0) || gameState.CurrentLine >= CurrentScriptLinesCache.Count)
 			gameState.CurrentLine = 0;
 
 		//Restore Background here.

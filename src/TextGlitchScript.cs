@@ -19,7 +19,7 @@ public class TextGlitchScript : MonoBehaviour
 
     void Start()
     {
-        glitchColors = new Color[] {
+        if (glitchColors == null || glitchColors.Length == 0) glitchColors = new Color[] {
             Color.red,
             Color.black,
             Color.white,
@@ -62,12 +62,13 @@ public class TextGlitchScript : MonoBehaviour
         TMP_TextInfo textInfo = textComponent.textInfo;
         for (int i = 0; i < textInfo.characterCount; i++)
         {
-            char oldChar = originalText[i];
+            int index = textInfo.characterInfo[i].index; // where character i stands in the text, past any tags
+            char oldChar = originalText[index];
             
             char newChar = ReplaceWithSimilarChar(oldChar);
 
             // Update the original text
-            originalText = ReplaceCharInString(originalText, i, newChar);
+            originalText = ReplaceCharInString(originalText, index, newChar);
             textComponent.text = originalText;
             textComponent.ForceMeshUpdate();
         }
@@ -98,14 +99,14 @@ public class TextGlitchScript : MonoBehaviour
             // Calculate the new vertex positions for jittering
             for (int j = 0; j < 4; j++)  // Each character has 4 vertices
             {
-                vertices[charInfo.vertexIndex + j] += new Vector3(Random.Range(-jitterAmount, jitterAmount), Random.Range(-jitterAmount, jitterAmount), 0);
+                textInfo.meshInfo[charInfo.materialReferenceIndex].vertices[charInfo.vertexIndex + j] += new Vector3(Random.Range(-jitterAmount, jitterAmount), Random.Range(-jitterAmount, jitterAmount), 0);
             }
 
             // Apply random color to the character
             Color randomColor = glitchColors[Random.Range(0, glitchColors.Length)];
             for (int j = 0; j < 4; j++)  // Each character has 4 vertices
             {
-                colors[charInfo.vertexIndex + j] = randomColor;
+                textInfo.meshInfo[charInfo.materialReferenceIndex].colors32[charInfo.vertexIndex + j] = randomColor;
             }
         }
 
@@ -113,6 +114,13 @@ public class TextGlitchScript : MonoBehaviour
         textComponent.mesh.vertices = vertices;
         textComponent.mesh.colors32 = colors;
         textComponent.canvasRenderer.SetMesh(textComponent.mesh);
+        // and to the sub-meshes of fallback fonts, which a character's vertexIndex counts within
+        for (int m = 1; m < textInfo.materialCount; m++)
+        {
+            textInfo.meshInfo[m].mesh.vertices = textInfo.meshInfo[m].vertices;
+            textInfo.meshInfo[m].mesh.colors32 = textInfo.meshInfo[m].colors32;
+            textComponent.UpdateGeometry(textInfo.meshInfo[m].mesh, m);
+        }
     }
 
     private char ReplaceWithSimilarChar(char c)

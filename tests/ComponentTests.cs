@@ -187,14 +187,14 @@ public class ComponentTests : TestGame
         {
             text = new GameObject("Title").AddComponent<TextMeshProUGUI>();
             text.color = new Color(0, 1, 0, 1);
-            text.text = "Glitch";
+            text.text = "GlitchЯ"; // Я: from the fallback font, in a sub-mesh of its own
             text.gameObject.AddComponent<TextGlitchScript>();
         });
         Color32[] palette = { Color.red, Color.black, Color.white, Color.gray };
         bool Glitched() => text.canvasRenderer.mesh == text.mesh && text.mesh.vertices[0].x != 0
-            && text.mesh.colors32.All(c => palette.Contains(c));
-        RunUntil(Glitched);
-        RunUntil(() => text.text.ToLowerInvariant() != "glitch");
+            && text.mesh.colors32.All(c => palette.Contains(c)) && text.textInfo.meshInfo[1].mesh.colors32.All(c => palette.Contains(c));
+        RunUntil(() => Glitched() && text.textInfo.materialCount == 2);
+        RunUntil(() => text.text.ToLowerInvariant() != "glitchя");
         RunUntil(Glitched);
     }
 

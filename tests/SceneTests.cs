@@ -65,9 +65,12 @@ public class SceneTests : TestGame
         Assert.Contains("Character(Clone) pos=(0,100) scale=(2,2) raw=300x450", ScreenText);
         Assert.True(Logged("Character bo not found"));
         Assert.True(Logged("Character bo Does not exist"));
-        Do("tap");
+        Commands.Apply("tap");
+        EngineHost.RunFor(0.25f);
+        Assert.Contains("Character(Clone) alpha=0.25 pos=(300,0)", ScreenText); // the old one fades out meanwhile
+        EngineHost.RunFor(1);
         Assert.Single(Regex.Matches(ScreenText, "Character"));
-        Assert.Contains("Character(Clone) pos=(300,0) raw=600x900 body(0,0,600,900) face_neutral", ScreenText);
+        Assert.Contains("Character(Clone) pos=(200,0) raw=600x900 body(0,0,600,900) face_neutral", ScreenText);
     }
 
     [Fact]

@@ -1,3 +1,4 @@
+using System.Globalization;
 using UnityEngine;
 using Xunit;
 
@@ -23,7 +24,7 @@ public class StoryTests : TestGame
     {
         StartStory(null); // no CurrentScript: "startup"
         Assert.Equal("one", Said);
-        var state = StartStory("story_advance", s => s.LastBackground = ("park", "evening"));
+        var state = StartStory("story_advance", s => { s.LastBackground = ("park", "evening"); s.CurrentLine = 99; });
         Assert.Equal("first", Said);
         Assert.Equal(6, FindStory().GetCurrentScriptLinesCache.Count);
         Assert.Equal(1, state.Labels["mid"]);
@@ -58,17 +59,21 @@ public class StoryTests : TestGame
         Commands.Apply("key R");
         RunUntil(() => state.CurrentLine == 6);
         Assert.Equal(6, FindStory().GetCurrentScriptLinesCache.Count);
-        Assert.False(Logged("")); // the label line was skipped, not parsed
+        EngineHost.RunFor(1);
+        Do("tap"); // past the end: nothing more runs
+        Assert.Equal("end", Said);
+        Assert.DoesNotContain(Log, l => l.type is LogType.Error or LogType.Exception); // the label line was skipped, not parsed
     }
 
     [Fact]
     public void ArgumentsOfEveryKindReachTheirCommand()
     {
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE"); // numbers in scripts don't follow the culture
         StartStory("story_args");
         Assert.Contains("Name \"Hana\" color=(1.00,0.00,0.00,1.00)", ScreenText);
         Assert.Equal("hi", Said);
         Do("tap");
-        Assert.Equal("say \"hi, you\"\nbye", Said);
+        Assert.Equal("say \"hi, (you)\"\n\"bye\"", Said);
         Assert.Contains("Character(Clone) pos=(100,-50)", ScreenText);
         Assert.Contains("Alert(Clone) \"True\"", ScreenText);
         Assert.Contains("Alert(Clone) \"a, b\"", ScreenText);
