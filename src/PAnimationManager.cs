@@ -81,6 +81,7 @@ public class PAnimationManager : MonoBehaviour
 
         _ = StartCoroutine(FadeUnderlayIn());
 
+        yield return null; // The crossfade takes effect on the animator's next update
         yield return new WaitForSeconds(PhoneAnimator.GetCurrentAnimatorStateInfo(0).length);
 
         isAnimating = false;
@@ -93,6 +94,7 @@ public class PAnimationManager : MonoBehaviour
         PhoneAnimator.CrossFade("CloseAnimation", 0, 0, 0);
         _ = StartCoroutine(FadeUnderlayOut());
 
+        yield return null; // The crossfade takes effect on the animator's next update
         yield return new WaitForSeconds(PhoneAnimator.GetCurrentAnimatorStateInfo(0).length);
 
         isAnimating = false;

@@ -59,7 +59,7 @@ public class PNagivationHandler : MonoBehaviour
         }
 
         // Alternatively, use the mouse input for testing on a desktop
-        if (Input.GetMouseButtonDown(0))
+        else if (Input.GetMouseButtonDown(0))
         {
             startTouchPos = Input.mousePosition;
         }

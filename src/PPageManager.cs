@@ -43,8 +43,8 @@ public class PPageManager : MonoBehaviour
     {
         SwipeTargetDefaultPosition = SwipeTarget.anchoredPosition;
         if (Application.isPlaying) UpdatePages();
-        DotsMgrs.Clear();
-        DotsMgrs = DotsParent.GetComponentsInChildren<PPageDotPrefabMgr>().ToList();
+        if (DotsMgrs.Count == 0)
+            DotsMgrs = DotsParent.GetComponentsInChildren<PPageDotPrefabMgr>().ToList();
         if (DotsMgrs.Count > 0) DotsMgrs[0].IsBigDot = true;
         for (var i = 1; i < DotsMgrs.Count; i++) DotsMgrs[i].IsBigDot = false;
     }
@@ -79,6 +79,11 @@ public class PPageManager : MonoBehaviour
         }
         else
         {
+            foreach (Transform child in StaticBottomAppsParent.transform.Cast<Transform>().ToList())
+                if(!Application.isPlaying)
+                    DestroyImmediate(child.gameObject);
+                else
+                    Destroy(child.gameObject);
             foreach (var AppObj in AppPageStaticBottomAppsObj.Apps)
             {
                 GameObject item = Instantiate(AppIconPrefab, StaticBottomAppsParent.transform);
@@ -96,12 +101,12 @@ public class PPageManager : MonoBehaviour
         }
         else
         {
-            foreach (Transform child in DotsParent.transform)
+            foreach (Transform child in DotsParent.transform.Cast<Transform>().ToList())
                 if(!Application.isPlaying)
                     DestroyImmediate(child.gameObject);
                 else
                     Destroy(child.gameObject);
-            foreach (Transform child in PagesParent.transform)
+            foreach (Transform child in PagesParent.transform.Cast<Transform>().ToList())
                 if(!Application.isPlaying)
                     DestroyImmediate(child.gameObject);
                 else

@@ -53,6 +53,16 @@ public class PhoneTests : TestGame
         Assert.Equal("oO", Dots);
         Do("drag 500 500 900 500");
         Assert.Equal("Oo", Dots);
+
+        // A phone whose dock holds more icons than its list of apps: one icon an app.
+        var off = new GameObject("Off");
+        off.SetActive(false);
+        var phone = Object.Instantiate(Find<PPageManager>().gameObject, off.transform);
+        var dock = phone.GetComponentsInChildren<Transform>(true).First(t => t.name == "Dock");
+        Object.Instantiate(dock.GetChild(0).gameObject, dock);
+        off.SetActive(true);
+        EngineHost.Frame();
+        Assert.Equal(2, dock.childCount);
     }
 
     [Fact]
