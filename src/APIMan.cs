@@ -5,6 +5,7 @@
  */
 using System;
 using System.Net.Http;
+using System.Net.Http.Headers;
 using System.Text;
 using System.Threading.Tasks;
 using UnityEngine;
@@ -58,7 +59,7 @@ public class APIMan
     /// <returns></returns>
     public async Task<bool> FetchAccessToken()
     {
-        var resp = await _httpClient.PostAsync("/auth/gametoken", new StringContent(
+        var resp = await _httpClient.PostAsync("auth/gametoken", new StringContent(
             JsonUtility.ToJson(_apiCreds.TokenDto),
             Encoding.UTF8, "application/json"));
 
@@ -66,6 +67,7 @@ public class APIMan
         {
             // The whole response body is kept as the token, without any parsing.
             currentAccessToken = await resp.Content.ReadAsStringAsync();
+            _httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", currentAccessToken);
             Debug.Log("Access token received.");
             return true;
         }
@@ -78,7 +80,7 @@ public class APIMan
 
     public async Task<bool> IsLoginValid()
     {
-        var resp = await _httpClient.GetAsync("/Gane/ValidateLogin");
+        var resp = await _httpClient.GetAsync("Game/ValidateLogin");
         return resp.IsSuccessStatusCode;
     }
 }

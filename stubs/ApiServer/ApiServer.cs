@@ -1,6 +1,8 @@
 // Stand-in for the game's sign-in API server, used so APIMan can be run and tested.
-// POST /auth/gametoken issues a token; GET /Gane/ValidateLogin answers 200 once one was issued.
+// Serves under /api/: POST /api/auth/gametoken issues a token; GET /api/Game/ValidateLogin answers 200
+// when its Authorization header is "Bearer " and an issued token.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
@@ -11,7 +13,7 @@ using System.Threading;
 public class ApiServer : IDisposable
 {
     HttpListener _listener = new HttpListener();
-    volatile bool _issued;
+    readonly HashSet<string> _issued = new HashSet<string>(); // only the listener thread uses it
     public int Port { get; private set; }
 
     public static ApiServer Start(int port)
@@ -45,17 +47,19 @@ public class ApiServer : IDisposable
         var req = ctx.Request;
         var res = ctx.Response;
         var path = req.Url.AbsolutePath;
-        if (req.HttpMethod == "POST" && path == "/auth/gametoken")
+        if (req.HttpMethod == "POST" && path == "/api/auth/gametoken")
         {
             string body = new StreamReader(req.InputStream, Encoding.UTF8).ReadToEnd();
             if (!HasCreds(body)) { res.StatusCode = 401; return; }
-            _issued = true;
-            var bytes = Encoding.UTF8.GetBytes(Guid.NewGuid().ToString("N"));
+            string token = Guid.NewGuid().ToString("N");
+            _issued.Add(token);
+            var bytes = Encoding.UTF8.GetBytes(token);
             res.ContentType = "text/plain";
             res.OutputStream.Write(bytes, 0, bytes.Length);
         }
-        else if (req.HttpMethod == "GET" && path == "/Gane/ValidateLogin")
-            res.StatusCode = _issued ? 200 : 401;
+        else if (req.HttpMethod == "GET" && path == "/api/Game/ValidateLogin")
+            res.StatusCode = req.Headers["Authorization"] is string auth && auth.StartsWith("Bearer ")
+                && _issued.Contains(auth.Substring(7)) ? 200 : 401;
         else
             res.StatusCode = 404;
     }
