@@ -3,7 +3,9 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using MessagePack;
+#if UNITY_EDITOR
 using UnityEditor;
+#endif
 using UnityEngine;
 
 /// <summary>
@@ -53,6 +55,7 @@ public class InUnitySpritePartsSource : ScriptableObject, ISpritePartsSource
             RebuildDictionary();
     }
 
+#if UNITY_EDITOR
     // Fires on domain reload *or* asset reimport in the editor
     [InitializeOnLoadMethod]
     static void OnDomainReload()
@@ -93,6 +96,7 @@ public class InUnitySpritePartsSource : ScriptableObject, ISpritePartsSource
         EditorUtility.SetDirty(this);
         AssetDatabase.SaveAssets();
     }
+#endif
 
     // Callable from the inspector context menu:
     [ContextMenu("Re-Enumerate Parts")]
@@ -100,9 +104,11 @@ public class InUnitySpritePartsSource : ScriptableObject, ISpritePartsSource
     {
         EnumerateParts();
         Debug.Log($"[InUnitySpritePartsSource] Enumerated {Parts.Count} parts from metadata.");
+#if UNITY_EDITOR
             // mark dirty & save so it sticks
         EditorUtility.SetDirty(this);
         AssetDatabase.SaveAssets();
+#endif
     }
     private void OnValidate()
     {

@@ -8,7 +8,9 @@
  */
 using System.Collections.Generic;
 using System.Linq;
+#if UNITY_EDITOR
 using UnityEditor;
+#endif
 using UnityEngine;
 
 [CreateAssetMenu(fileName = "PartialSpriteScrObj", menuName = "Scriptable Objects/PartialSpriteScrObj")]
@@ -49,8 +51,10 @@ public class PartialSpriteScrObj : ScriptableObject
     {
         RebuildDictionary(true);
         Debug.Log($"Rebuilt dictionary from AllStates. Number of states: {States.Count}");
+#if UNITY_EDITOR
         EditorUtility.SetDirty(this);
         AssetDatabase.SaveAssets();
+#endif
     }
 
     public void RebuildDictionary(bool force = false)
