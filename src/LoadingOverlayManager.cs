@@ -50,13 +50,14 @@ public class LoadingOverlayManager : MonoBehaviour
             x => LoadingProgressbarCanvasGroup.alpha = x,
             0f,
             0.3f
-        ).onComplete += () =>
+        ).SetTarget(LoadingProgressbarCanvasGroup).onComplete += () =>
         {
             LoadingProgressSlider.value = 0; //Reset the progress for next loading
         };
     }
     private void ShowLoadingProgressbar()
     {
+        LoadingProgressbarCanvasGroup.DOKill(); // a running hide must not reset the new progress
         DOTween.To(
             () => LoadingProgressbarCanvasGroup.alpha,
             x => LoadingProgressbarCanvasGroup.alpha = x,
@@ -66,6 +67,7 @@ public class LoadingOverlayManager : MonoBehaviour
     }
     public void ShowLoadingScreen()
     {
+        LoadingScreenRootCanvasGroup.DOKill(); // a running hide must not deactivate the root
         LoadingScreenRoot.SetActive(true);
         LoadingScreenRootCanvasGroup.DOFade(1, 0.5f);
     }
@@ -76,7 +78,7 @@ public class LoadingOverlayManager : MonoBehaviour
             x => LoadingScreenRootCanvasGroup.alpha = x,
             0f,
             0.5f
-        ).onComplete += () =>
+        ).SetTarget(LoadingScreenRootCanvasGroup).onComplete += () =>
         {
             LoadingScreenRoot.SetActive(false);
         };

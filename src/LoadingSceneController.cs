@@ -124,6 +124,7 @@ public class LoadingSceneController : MonoBehaviour
         var sizeH = Addressables.GetDownloadSizeAsync(EssentialsLabelReference.RuntimeKey);
         await sizeH.Task;
         long totalBytes = sizeH.Result;
+        Addressables.Release(sizeH);
         // A size of zero or less returns early and skips the download, so Percent01 stays 0 and
         // the slider stays hidden.
         if (totalBytes <= 0) return 0;
@@ -132,7 +133,8 @@ public class LoadingSceneController : MonoBehaviour
 
         // download
         CurrentProgress.Phase = "Downloading";
-        // The handle is not released automatically, so its status can still be read after IsDone.
+        // The handle is not released automatically, so its status can still be read after IsDone;
+        // it is released once its status is read.
         var dl = Addressables.DownloadDependenciesAsync(new object[] { EssentialsLabelReference.RuntimeKey }, Addressables.MergeMode.Union, false);
         while (!dl.IsDone)
         {
@@ -141,7 +143,7 @@ public class LoadingSceneController : MonoBehaviour
             long downloaded = dlStatus.DownloadedBytes;
             // The downloaded fraction is mapped into 0.01–0.98, so the slider appears as soon as
             // downloading starts; half the bytes gives 0.01 + 0.97 × 0.5 = 0.495.
-            CurrentProgress.Percent01 = Mathf.Lerp(0.01f, 0.98f, (float)dlStatus.DownloadedBytes / (float)dlStatus.TotalBytes);
+            CurrentProgress.Percent01 = Mathf.Lerp(0.01f, 0.98f, dlStatus.TotalBytes > 0 ? (float)dlStatus.DownloadedBytes / (float)dlStatus.TotalBytes : 0f);
             CurrentProgress.TotalBytes = dlStatus.TotalBytes;
             CurrentProgress.DownloadedBytes = downloaded;
             OnProgress?.Invoke(CurrentProgress);
@@ -149,7 +151,9 @@ public class LoadingSceneController : MonoBehaviour
             await Task.Yield();
         }
         // A failed download throws, and the catch in Start logs it.
-        if (dl.Status != AsyncOperationStatus.Succeeded)
+        bool succeeded = dl.Status == AsyncOperationStatus.Succeeded;
+        Addressables.Release(dl);
+        if (!succeeded)
             throw new Exception("Addressables download failed");
 
         OnProgress?.Invoke(CurrentProgress);
@@ -228,7 +232,7 @@ public class LoadingSceneController : MonoBehaviour
                     if (op.Status != AsyncOperationStatus.Succeeded)
                     {
                         
-                        Debug.LogException(op.Task.Exception);
+                        Debug.LogException(op.OperationException);
                     }
                 };
 

@@ -84,6 +84,9 @@ namespace UnityEngine.AddressableAssets
             return Start(h);
         }
 
+        // Nothing is held for a handle here, so releasing it has nothing to free.
+        public static void Release<T>(AsyncOperationHandle<T> handle) { }
+
         public static AsyncOperationHandle<bool> InitializeAsync() => Op(() => true);
 
         public static AsyncOperationHandle<bool> ClearDependencyCacheAsync(object key, bool autoReleaseHandle) => Op(() =>

@@ -22,14 +22,15 @@ namespace DG.Tweening
         public TweenCallback onComplete;
         internal Ease ease = Ease.OutQuad;
         internal UnityEngine.Object target;
+        internal bool killed;
         internal float duration, elapsed;
         internal Func<Action<float>> start; // reads the start value, returns the setter of progress 0..1
         Action<float> apply;
 
-        // True when the tween is over (done, or its target is gone).
+        // True when the tween is over (done, killed, or its target is gone).
         internal bool Step(float dt)
         {
-            if (target is not null && target == null) return true;
+            if (killed || target is not null && target == null) return true;
             try
             {
                 apply ??= start();
@@ -82,5 +83,13 @@ namespace DG.Tweening
 
         public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween { t.onComplete = action; return t; }
         public static T SetEase<T>(this T t, Ease ease) where T : Tween { t.ease = ease; return t; }
+        public static T SetTarget<T>(this T t, object target) where T : Tween { t.target = target as UnityEngine.Object; return t; }
+        // Kills the running tweens of that target without completing them; returns how many.
+        public static int DOKill(this Component target)
+        {
+            var running = DOTween.tweens.FindAll(t => !t.killed && ReferenceEquals(t.target, target));
+            running.ForEach(t => t.killed = true);
+            return running.Count;
+        }
     }
 }
