@@ -59,9 +59,9 @@ public class BackgroundSystem : MonoBehaviour
         {
             // Every pooled instance is destroyed, so after any fade completes exactly one
             // background remains, keyed as Name_State, such as Forest_Night.
-            foreach (var LOH in BackgroundPool.Values)
+            foreach (var pooledBackground in BackgroundPool.Values)
             {
-                GameObject.Destroy(LOH);
+                GameObject.Destroy(pooledBackground);
             }
             BackgroundPool.Clear();
 

@@ -81,8 +81,8 @@ public class GameFunctions
 
         ds.dialogueContainer.dialogueText.text = "";
         ds.dialogueContainer.nameText.text = "";
-        CanvasGroup nameHodlerGroup = ds.dialogueContainer.nameRoot.GetComponent<CanvasGroup>();
-        nameHodlerGroup.alpha = 0;
+        CanvasGroup nameHolderGroup = ds.dialogueContainer.nameRoot.GetComponent<CanvasGroup>();
+        nameHolderGroup.alpha = 0;
         architect = new TextArchitect(ds.dialogueContainer.dialogueText);
         choiceArchitect = new ChoiceArchitect(choiceSys.choiceMenuContainer);
 

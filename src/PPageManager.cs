@@ -140,8 +140,8 @@ public class PPageManager : MonoBehaviour
         DotsMgrs[CurrentPage].IsBigDot = true;
 
         var itemWidth = PagePrefabRectTransform.rect.width;
-        var noPosition = SwipeTargetDefaultPosition + Vector2.left * itemWidth * pageIndex;
-        SwipeTarget.DOAnchorPos(noPosition, 0.25f).SetEase(Ease.OutCubic);
+        var targetPosition = SwipeTargetDefaultPosition + Vector2.left * itemWidth * pageIndex;
+        SwipeTarget.DOAnchorPos(targetPosition, 0.25f).SetEase(Ease.OutCubic);
     }
     public void SwipeLeft()
     {

@@ -35,7 +35,7 @@ public class PartialSpriteScrObj : ScriptableObject
     [System.NonSerialized]
     private Dictionary<string, PartialSpriteState> States = default;
 
-    #region Mehtods
+    #region Methods
 
     private void OnEnable()
     {
