@@ -145,19 +145,16 @@ public class InUnitySpritePartsSource : ScriptableObject, ISpritePartsSource
 
     public IEnumerable<SpritePartBase> GetAllParts()
     {
-        var parts = Parts.Select(x => (SpritePartBase)x);
-        return parts;
+        return Parts.Select(x => (SpritePartBase)x);
     }
 
     public SpritePartBase GetPart(string key)
     {
-        SpritePartBase part = PartsDict[key];
-        return part;
+        return PartsDict[key];
     }
 
     public IEnumerable<string> Keys()
     {
-        var alpha = PartsDict.Keys;
-        return alpha;
+        return PartsDict.Keys;
     }
 }

@@ -140,12 +140,11 @@ public class LoadingSceneController : MonoBehaviour
         {
             ct.ThrowIfCancellationRequested();
             var dlStatus = dl.GetDownloadStatus();
-            long downloaded = dlStatus.DownloadedBytes;
             // The downloaded fraction is mapped into 0.01–0.98, so the slider appears as soon as
             // downloading starts; half the bytes gives 0.01 + 0.97 × 0.5 = 0.495.
-            CurrentProgress.Percent01 = Mathf.Lerp(0.01f, 0.98f, dlStatus.TotalBytes > 0 ? (float)dlStatus.DownloadedBytes / (float)dlStatus.TotalBytes : 0f);
+            CurrentProgress.Percent01 = Mathf.Lerp(0.01f, 0.98f, dlStatus.TotalBytes > 0 ? (float)dlStatus.DownloadedBytes / dlStatus.TotalBytes : 0f);
             CurrentProgress.TotalBytes = dlStatus.TotalBytes;
-            CurrentProgress.DownloadedBytes = downloaded;
+            CurrentProgress.DownloadedBytes = dlStatus.DownloadedBytes;
             OnProgress?.Invoke(CurrentProgress);
             // Yields between polls so the UI can refresh while the download runs.
             await Task.Yield();
@@ -219,7 +218,7 @@ public class LoadingSceneController : MonoBehaviour
             DetailedInfoRootGameObject.SetActive(false);
             UpdateStatus();
             // The call passes no token, so the cancellation checks inside never fire here.
-            long res = await InitializeDownloadAsync();
+            await InitializeDownloadAsync();
             bool gameload = await LoadGameStateAsync();
             if (!gameload)
                 return;

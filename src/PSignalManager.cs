@@ -25,7 +25,7 @@ public class PSignalManager : MonoBehaviour
         }
 
         set { 
-            if (!(m_signalStrength == value))
+            if (m_signalStrength != value)
             {
                 m_signalStrength = value;
                 UpdateSignalImage(m_signalStrength);
